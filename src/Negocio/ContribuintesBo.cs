@@ -21,8 +21,8 @@ namespace TED_PAF_ECF.Dominio.Negocio
         /// <param name="pContribuinte">Contribuinte com os dados</param>
         public static void IncluirContribuinte(CONTRIBUINTES pContribuinte)
         {
-            // Each call opens and disposes its own context, so the entities it returns are
-            // detached afterwards.
+            // Each call opens its own context; disposing the repository leaves it open, so the
+            // entities stay attached to it afterwards.
             using (RepositorioContribuinte repContribuinte = new RepositorioContribuinte(new BDEntities(), lazyLoading: true))
             {
                 repContribuinte.InserirContribuinte(pContribuinte);
@@ -61,8 +61,8 @@ namespace TED_PAF_ECF.Dominio.Negocio
         {
             using (RepositorioContribuinte repContribuinte = new RepositorioContribuinte(new BDEntities(), lazyLoading: true))
             {
-                // The list is returned after the context is disposed, so lazy loading of
-                // EQUIPAMENTOS from it may fail.
+                // The repository's Dispose leaves the context open, so EQUIPAMENTOS can still be
+                // lazily loaded from the list returned.
                 return repContribuinte.ObterContribuintesCadastrados();
             }
         }

@@ -62,7 +62,6 @@ namespace TED_PAF_ECF.Dominio.Dados.Repositorios
         {
             // The update deletes the stored taxpayer and inserts a fresh copy, so the record comes
             // back under a new id and its equipment under new ids.
-            ExcluirContribuinte(pContribuinte.ID_CONTRIBUINTE);
             // Only the fields copied below carry over. Any other field of the taxpayer or its
             // equipment is not kept.
             CONTRIBUINTES lNovoContribuinte = new CONTRIBUINTES();
@@ -81,7 +80,10 @@ namespace TED_PAF_ECF.Dominio.Dados.Repositorios
                 lNovoContribuinte.EQUIPAMENTOS.Add(lNovoEquipamento);
             }
 
+            // Deleted only once the equipment is copied: lazy loading would find none after it.
+            ExcluirContribuinte(pContribuinte.ID_CONTRIBUINTE);
             InserirContribuinte(lNovoContribuinte);
+            pContribuinte.ID_CONTRIBUINTE = lNovoContribuinte.ID_CONTRIBUINTE;
         }
     }
 }
