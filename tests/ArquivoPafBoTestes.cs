@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using TED_PAF_ECF.Dominio.Modelo;
 using TED_PAF_ECF.Dominio.Negocio;
 using Xunit;
 
@@ -32,26 +34,35 @@ namespace TED_PAF_ECF.Dominio.Testes
             return lPasta;
         }
 
+        /// <summary>
+        /// Grava um contribuinte com os equipamentos VALU1, OUTRO, VALR01 e SEMARQ e lista seus
+        /// arquivos PAF de março de 2015 na pasta dada, como o programa faz antes de gerar o TED
+        /// </summary>
+        internal static List<ArquivosPaf> Listar(string pPasta, out CONTRIBUINTES pContribuinte)
+        {
+            int lId = ContribuintesBoTestes.Incluir("Loja", Inscricao, "VALU1", "OUTRO", "VALR01", "SEMARQ").ID_CONTRIBUINTE;
+            pContribuinte = ContribuintesBo.RetornaContribuintePorId(lId);
+
+            using (Dialogos.Responder(Dialogos.EscolherPasta(pPasta)))
+            {
+                return ArquivoPafBo.ObterListaArquivosPaf("032015", pContribuinte);
+            }
+        }
+
         [Fact]
         public void ObterListaArquivosPaf_ValidaOsEquipamentosPeloPrimeiroArquivo()
         {
             string lPasta = CriarPastaPaf();
-            int lId = ContribuintesBoTestes.Incluir("Loja", Inscricao, "VALU1", "OUTRO", "VALR01", "SEMARQ").ID_CONTRIBUINTE;
-            var lContribuinte = ContribuintesBo.RetornaContribuintePorId(lId);
 
-            using (Dialogos.Responder(Dialogos.EscolherPasta(lPasta)))
-            {
-                var lLista = ArquivoPafBo.ObterListaArquivosPaf("032015", lContribuinte).OrderBy(x => x.Codigo).ToList();
+            var lLista = Listar(lPasta, out _).OrderBy(x => x.Codigo).ToList();
 
-                Assert.Equal(new[] { "OUTRO", "SEMARQ", "VALR01", "VALU1" }, lLista.Select(x => x.Codigo));
-                Assert.Equal(new[] { 2, 0, 1, 1 }, lLista.Select(x => x.Validacao));
-                Assert.Equal(new[] { 0, 0, 1, 2 }, lLista.Select(x => x.TotalArquivosEncontrados));
-                Assert.All(lLista, x => Assert.Equal("03/2015", x.Referencia));
-                Assert.StartsWith("O equipamento não pertence", lLista[0].Descricao);
-                Assert.StartsWith("O equipamento ainda não foi validado", lLista[1].Descricao);
-                Assert.Null(lLista[1].Arquivos);
-            }
-
+            Assert.Equal(new[] { "OUTRO", "SEMARQ", "VALR01", "VALU1" }, lLista.Select(x => x.Codigo));
+            Assert.Equal(new[] { 2, 0, 1, 1 }, lLista.Select(x => x.Validacao));
+            Assert.Equal(new[] { 0, 0, 1, 2 }, lLista.Select(x => x.TotalArquivosEncontrados));
+            Assert.All(lLista, x => Assert.Equal("03/2015", x.Referencia));
+            Assert.StartsWith("O equipamento não pertence", lLista[0].Descricao);
+            Assert.StartsWith("O equipamento ainda não foi validado", lLista[1].Descricao);
+            Assert.Null(lLista[1].Arquivos);
             var lGravado = ContribuintesBo.RetornaContribuintes(Inscricao).Single();
             Assert.Equal(lPasta, lGravado.DSC_ORIGEM);
             Assert.Equal(new[] { 2, 0, 1, 1 }, lGravado.EQUIPAMENTOS.OrderBy(x => x.COD_FABRICACAO).Select(x => x.FLG_VALIDACAO));

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
-using TED_PAF_ECF.Dominio.Modelo;
 using TED_PAF_ECF.Dominio.Negocio;
 using Xunit;
 
@@ -17,26 +16,10 @@ namespace TED_PAF_ECF.Dominio.Testes
             ContribuintesBoTestes.Limpar();
         }
 
-        /// <summary>
-        /// Lista os arquivos PAF de março de 2015 de um contribuinte gravado, como o programa faz
-        /// antes de gerar o TED
-        /// </summary>
-        private static List<ArquivosPaf> Listar(out CONTRIBUINTES pContribuinte)
-        {
-            string lPasta = ArquivoPafBoTestes.CriarPastaPaf();
-            int lId = ContribuintesBoTestes.Incluir("Loja", ArquivoPafBoTestes.Inscricao, "VALU1", "OUTRO", "VALR01").ID_CONTRIBUINTE;
-            pContribuinte = ContribuintesBo.RetornaContribuintePorId(lId);
-
-            using (Dialogos.Responder(Dialogos.EscolherPasta(lPasta)))
-            {
-                return ArquivoPafBo.ObterListaArquivosPaf("032015", pContribuinte);
-            }
-        }
-
         [Fact]
         public void GerarArquivoTedParaTransmissao_EmpacotaOsArquivosEORecibo()
         {
-            var lLista = Listar(out var lContribuinte).Where(x => x.Validacao == 1).ToList();
+            var lLista = ArquivoPafBoTestes.Listar(ArquivoPafBoTestes.CriarPastaPaf(), out var lContribuinte).Where(x => x.Validacao == 1).ToList();
             string lDestino = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ted" + Guid.NewGuid().ToString("N"))).FullName;
             var lBarra = new ProgressBar();
 
@@ -64,7 +47,7 @@ namespace TED_PAF_ECF.Dominio.Testes
         [Fact]
         public void GerarArquivoTedParaTransmissao_CanceladoZeraABarra()
         {
-            var lLista = Listar(out var lContribuinte).Where(x => x.Validacao == 1).ToList();
+            var lLista = ArquivoPafBoTestes.Listar(ArquivoPafBoTestes.CriarPastaPaf(), out var lContribuinte).Where(x => x.Validacao == 1).ToList();
             var lBarra = new ProgressBar();
 
             using (Dialogos.Responder(Dialogos.Fechar(DialogResult.Cancel)))
@@ -78,7 +61,7 @@ namespace TED_PAF_ECF.Dominio.Testes
         [Fact]
         public void GerarArquivoTedParaTransmissao_FalhaComEquipamentoNaoValidado()
         {
-            var lLista = Listar(out var lContribuinte);
+            var lLista = ArquivoPafBoTestes.Listar(ArquivoPafBoTestes.CriarPastaPaf(), out var lContribuinte);
 
             var lErro = Assert.Throws<Exception>(() => EmpacacotadorBo.GerarArquivoTedParaTransmissao(lContribuinte, lLista, "03/2015", new ProgressBar()));
 
