@@ -69,6 +69,19 @@ namespace TED_PAF_ECF.Dominio.Testes
         }
 
         [Fact]
+        public void ObterListaArquivosPaf_PrimeiroArquivoVazioOuCurtoDeixaOEquipamentoPendente()
+        {
+            string lPasta = CriarPastaPaf();
+            File.WriteAllText(Path.Combine(lPasta, "VAZIO_042015.txt"), "");
+            var lContribuinte = ContribuintesBoTestes.Incluir("Loja", Inscricao, "VALU1", "VAZIO");
+
+            using (Dialogos.Responder(Dialogos.EscolherPasta(lPasta)))
+            {
+                Assert.Equal(new[] { 0, 0 }, ArquivoPafBo.ObterListaArquivosPaf("042015", lContribuinte).Select(x => x.Validacao));
+            }
+        }
+
+        [Fact]
         public void ObterListaArquivosPaf_CanceladoDevolveListaVazia()
         {
             var lContribuinte = ContribuintesBoTestes.Incluir("Loja", Inscricao, "VALU1");

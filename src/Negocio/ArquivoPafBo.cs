@@ -46,13 +46,12 @@ namespace TED_PAF_ECF.Dominio.Negocio
                             // Only the first matching file is read to decide who owns the device.
                             using (StreamReader sr = new StreamReader(arquivos[0].FullName))
                             {
-                                // ReadLine returns null for an empty file, and Substring then
-                                // throws; a first line shorter than the offsets read below also
-                                // throws.
-                                var strArquivo = sr.ReadLine();
+                                // An empty file, or a first line too short to hold the
+                                // registration, leaves the device pending.
+                                var strArquivo = sr.ReadLine() ?? "";
 
                                 // Verifica se mostrou o registro U1 ou R01
-                                if (strArquivo.Substring(0, 2) == "U1")
+                                if (strArquivo.Length >= 30 && strArquivo.Substring(0, 2) == "U1")
                                 {
                                     // Equipamento valido!
                                     if (strArquivo.Substring(16, 14).Contains(pContribuinte.COD_INSCRICAO_ESTADUAL))
@@ -64,7 +63,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
                                         e.FLG_VALIDACAO = 2;
                                     }
                                 }
-                                else if (strArquivo.Substring(0, 3) == "R01")
+                                else if (strArquivo.Length >= 126 && strArquivo.Substring(0, 3) == "R01")
                                 {
                                     // An R01 record holds the registration in columns 112 to 125
                                     // (zero-based).
