@@ -3,8 +3,10 @@
  * TED file PArqSaida for real: a first line with the document's fields that it is given, then the
  * bytes of the file that PListaArqEntradas names (the text before its first comma). The caller's
  * Windows paths are read with '/' for '\'. Returns 0, or 1 when the input can't be read or the
- * output can't be written. Built by src/TED_PAF_ECF.Dominio.csproj into libGerarMidiaTED.so.
+ * output can't be written, and then writes its error text, at most 255 characters, into the
+ * caller's buffer PmsgErro. Built by src/TED_PAF_ECF.Dominio.csproj into libGerarMidiaTED.so.
  */
+#include <errno.h>
 #include <stdio.h>
 #include <string.h>
 
@@ -18,10 +20,16 @@ static void CaminhoLocal(char *pDestino, size_t pTamanho, const char *pCaminho)
             *lPosicao = '/';
 }
 
-long GerarMidiaTedEx(const char *PListaArqEntradas, const char *PArqSaida, const char *PArqComprovante,
+static int Falha(char *PmsgErro, const char *pCaminho)
+{
+    snprintf(PmsgErro, 256, "%s: %s", pCaminho, strerror(errno));
+    return 1;
+}
+
+int GerarMidiaTedEx(const char *PListaArqEntradas, const char *PArqSaida, const char *PArqComprovante,
     const char *PTipoClasse, const char *PTipoDoc, const char *PDescricaoDoc, const char *PChaveSeguranca,
     const char *POpcoes, const char *PVersaoDoc, const char *PReleaseDoc, const char *PComplementoReleaseDoc,
-    const char *PUF_Destino, const char *PInfoAdicionais, const char *PSenhaMidia, const char *PmsgErro)
+    const char *PUF_Destino, const char *PInfoAdicionais, const char *PSenhaMidia, char *PmsgErro)
 {
     char lEntrada[4096], lSaida[4096], lBuffer[4096];
     size_t lLidos;
@@ -33,10 +41,11 @@ long GerarMidiaTedEx(const char *PListaArqEntradas, const char *PArqSaida, const
 
     lArqEntrada = fopen(lEntrada, "rb");
     if (lArqEntrada == NULL)
-        return 1;
+        return Falha(PmsgErro, lEntrada);
     lArqSaida = fopen(lSaida, "wb");
     if (lArqSaida == NULL)
     {
+        Falha(PmsgErro, lSaida);
         fclose(lArqEntrada);
         return 1;
     }
@@ -46,5 +55,5 @@ long GerarMidiaTedEx(const char *PListaArqEntradas, const char *PArqSaida, const
         fwrite(lBuffer, 1, lLidos, lArqSaida);
 
     fclose(lArqEntrada);
-    return fclose(lArqSaida) == 0 ? 0 : 1;
+    return fclose(lArqSaida) == 0 ? 0 : Falha(PmsgErro, lSaida);
 }

@@ -59,6 +59,18 @@ namespace TED_PAF_ECF.Dominio.Testes
         }
 
         [Fact]
+        public void GerarArquivoTedParaTransmissao_FalhaDoGeradorTrazSuaMensagem()
+        {
+            var lLista = ArquivoPafBoTestes.Listar(ArquivoPafBoTestes.CriarPastaPaf(), out var lContribuinte).Where(x => x.Validacao == 1).ToList();
+
+            using (Dialogos.Responder(Dialogos.SalvarNaPasta("/proc")))
+            {
+                var lErro = Assert.Throws<Exception>(() => EmpacacotadorBo.GerarArquivoTedParaTransmissao(lContribuinte, lLista, "03/2015", new ProgressBar()));
+                Assert.StartsWith("Não foi possível gerar o arquivo TED /proc/PAF082123456032015.TED: ", lErro.Message);
+            }
+        }
+
+        [Fact]
         public void GerarArquivoTedParaTransmissao_FalhaComEquipamentoNaoValidado()
         {
             var lLista = ArquivoPafBoTestes.Listar(ArquivoPafBoTestes.CriarPastaPaf(), out var lContribuinte);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
@@ -241,13 +242,13 @@ namespace TED_PAF_ECF.Dominio.Negocio
 
             if (fileTedName.ShowDialog() == DialogResult.OK)
             {
-                string ST_OPCOES = "1";
+                StringBuilder lMsgErro = new StringBuilder(1024);
                 // The input is given as "path,zip,0"; any return value other than 1 is treated as
                 // success.
-                long result = GerarMidiaTedBo.GerarMidiaTedEx((pArqZip + ",zip,0"), fileTedName.FileName, pArqRecibo, "CL_ESPECIAL", "PAF_ECF", "PAF_ECF", "PAF" + "#es" + "#SEFAZ", "1", "1", "0", "0", "ES", "", "", ST_OPCOES);
+                long result = GerarMidiaTedBo.GerarMidiaTedEx((pArqZip + ",zip,0"), fileTedName.FileName, pArqRecibo, "CL_ESPECIAL", "PAF_ECF", "PAF_ECF", "PAF" + "#es" + "#SEFAZ", "1", "1", "0", "0", "ES", "", "", lMsgErro);
                 if (result == 1)
                 {
-                    throw new Exception("Não foi possível gerar o arquivo TED ");
+                    throw new Exception("Não foi possível gerar o arquivo TED " + lMsgErro);
                 }
                 // This is the final step counted in Maximum.
                 pBarraProgresso.Value += 1;
