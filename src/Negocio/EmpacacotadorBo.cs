@@ -72,11 +72,12 @@ namespace TED_PAF_ECF.Dominio.Negocio
                 File.Delete(destino);
             }
 
+            StreamWriter arquivoRecibo = null;
             try
             {
-                // The writer is closed only on success; if a write throws it stays open and the
-                // caller gets only the generic message.
-                StreamWriter arquivoRecibo = new StreamWriter(destino, true, System.Text.Encoding.Default);
+                // If a write throws, the writer is closed and the caller gets only the generic
+                // message.
+                arquivoRecibo = new StreamWriter(destino, true, System.Text.Encoding.Default);
                 arquivoRecibo.WriteLine("RAZÃO SOCIAL: " + pContribuinte.NME_RAZAO_SOCIAL.ToUpper());
                 arquivoRecibo.WriteLine(" ");
                 arquivoRecibo.WriteLine("INSCRICÃO ESTADUAL: " + pContribuinte.COD_INSCRICAO_ESTADUAL + "  REFERÊNCIA: " + pReferencia);
@@ -117,6 +118,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
             }
             catch
             {
+                arquivoRecibo?.Close();
                 throw new Exception("Não foi possível gerar o recibo.");
             }
         }
@@ -137,10 +139,10 @@ namespace TED_PAF_ECF.Dominio.Negocio
             }
 
             string destino = Environment.CurrentDirectory.ToString() + "\\TEMP\\";
-            // File.Exists treats "*.*" as a literal name, not a wildcard.
-            if (File.Exists(destino + "*.*"))
+            // Files left by earlier runs are deleted.
+            foreach (string arqTemp in Directory.GetFiles(destino, "*.*"))
             {
-                File.Delete(destino + "*.*");
+                File.Delete(arqTemp);
             }
 
             // E.g. registration "123456789" and reference "032015" give "PAF123456789032015.zip".
@@ -234,7 +236,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
         private static void GerarArquivoTED(string pArqZip, string pArqRecibo, string pNomeArqTed, ProgressBar pBarraProgresso, CONTRIBUINTES pContribuinte)
         {
             SaveFileDialog fileTedName = new SaveFileDialog();
-            fileTedName.DefaultExt = "Arquivo TED (PAF*.TED)|PAF*.TED";
+            fileTedName.DefaultExt = "TED";
             fileTedName.Filter = "Arquivo TED (PAF*.TED)|PAF*.TED";
             fileTedName.FileName = "PAF"+pNomeArqTed+".TED";
             // When DSC_DESTINO is null the dialog uses its default folder.
