@@ -20,7 +20,8 @@ namespace TED_PAF_ECF.Dominio.Testes
 
         /// <summary>
         /// Cria uma pasta com arquivos PAF de março de 2015: VALU1 (U1 do contribuinte, 2 arquivos),
-        /// OUTRO (U1 de outra inscrição), VALR01 (R01 do contribuinte) e SEMARQ (sem arquivo)
+        /// OUTRO (U1 de outra inscrição), VALR01 (R01 do contribuinte) e SEMARQ (sem arquivo), e um
+        /// de abril de 2015 de VALU1 com a primeira linha curta
         /// </summary>
         public static string CriarPastaPaf()
         {
