@@ -38,7 +38,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
                     foreach (var e in pContribuinte.EQUIPAMENTOS.Where(p => p.FLG_VALIDACAO == 0).ToList())
                     {
                         //Salvar arquivos do equipamento
-                        FileInfo[] arquivos = diretorioSintegra.GetFiles((e.COD_FABRICACAO + "*" + pReferencia + "*.txt"));
+                        FileInfo[] arquivos = diretorioSintegra.GetFiles(e.COD_FABRICACAO + "*" + pReferencia + "*.txt");
 
                         //Verifica se tem algum arquivo para o equipamento na pasta selecionado
                         if (arquivos.Count() > 0)
@@ -96,7 +96,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
 
                     if (e.FLG_VALIDACAO == 1)
                     {
-                        arqPaf.Arquivos = diretorioSintegra.GetFiles((e.COD_FABRICACAO + "*" + pReferencia + "*.txt"));
+                        arqPaf.Arquivos = diretorioSintegra.GetFiles(e.COD_FABRICACAO + "*" + pReferencia + "*.txt");
                         arqPaf.TotalArquivosEncontrados = arqPaf.Arquivos.Count();
 
                         if (arqPaf.TotalArquivosEncontrados == 0)

@@ -59,12 +59,12 @@ namespace TED_PAF_ECF.Dominio.Negocio
         {
             // The folder depends on the process's current directory, which the file dialogs may
             // change.
-            if (!Directory.Exists(Environment.CurrentDirectory.ToString() + "\\RECIBO\\"))
+            if (!Directory.Exists(Environment.CurrentDirectory + "\\RECIBO\\"))
             {
-                Directory.CreateDirectory(Environment.CurrentDirectory.ToString() + "\\RECIBO\\");
+                Directory.CreateDirectory(Environment.CurrentDirectory + "\\RECIBO\\");
             }
 
-            string destino = Environment.CurrentDirectory.ToString() + "\\RECIBO\\RECIBO.TED";
+            string destino = Environment.CurrentDirectory + "\\RECIBO\\RECIBO.TED";
             // The writer opens in append mode, so an old receipt must be removed first or the new
             // one would be added to it.
             if (File.Exists(destino))
@@ -77,7 +77,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
             {
                 // If a write throws, the writer is closed and the caller gets only the generic
                 // message.
-                arquivoRecibo = new StreamWriter(destino, true, System.Text.Encoding.Default);
+                arquivoRecibo = new StreamWriter(destino, true, Encoding.Default);
                 arquivoRecibo.WriteLine("RAZÃO SOCIAL: " + pContribuinte.NME_RAZAO_SOCIAL.ToUpper());
                 arquivoRecibo.WriteLine(" ");
                 arquivoRecibo.WriteLine("INSCRICÃO ESTADUAL: " + pContribuinte.COD_INSCRICAO_ESTADUAL + "  REFERÊNCIA: " + pReferencia);
@@ -133,12 +133,12 @@ namespace TED_PAF_ECF.Dominio.Negocio
         /// <returns>Caminho do arquivo zip</returns>
         private static string EmpacotarArquivosPafParaZip(List<ArquivosPaf> pListaArqsPaf, string pArqRecibo, string pReferencia, string pInscricaoEstadual, ProgressBar pBarraProgresso)
         {
-            if (!Directory.Exists(Environment.CurrentDirectory.ToString() + "\\TEMP\\"))
+            if (!Directory.Exists(Environment.CurrentDirectory + "\\TEMP\\"))
             {
-                Directory.CreateDirectory(Environment.CurrentDirectory.ToString() + "\\TEMP\\");
+                Directory.CreateDirectory(Environment.CurrentDirectory + "\\TEMP\\");
             }
 
-            string destino = Environment.CurrentDirectory.ToString() + "\\TEMP\\";
+            string destino = Environment.CurrentDirectory + "\\TEMP\\";
             // Files left by earlier runs are deleted.
             foreach (string arqTemp in Directory.GetFiles(destino, "*.*"))
             {
@@ -247,7 +247,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
                 StringBuilder lMsgErro = new StringBuilder(1024);
                 // The input is given as "path,zip,0"; any return value other than 1 is treated as
                 // success.
-                long result = GerarMidiaTedBo.GerarMidiaTedEx((pArqZip + ",zip,0"), fileTedName.FileName, pArqRecibo, "CL_ESPECIAL", "PAF_ECF", "PAF_ECF", "PAF" + "#es" + "#SEFAZ", "1", "1", "0", "0", "ES", "", "", lMsgErro);
+                int result = GerarMidiaTedBo.GerarMidiaTedEx(pArqZip + ",zip,0", fileTedName.FileName, pArqRecibo, "CL_ESPECIAL", "PAF_ECF", "PAF_ECF", "PAF" + "#es" + "#SEFAZ", "1", "1", "0", "0", "ES", "", "", lMsgErro);
                 if (result == 1)
                 {
                     throw new Exception("Não foi possível gerar o arquivo TED " + lMsgErro);
@@ -261,7 +261,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
                 }
 
                 // The folder chosen here is saved back to the taxpayer for the next run.
-                System.IO.FileInfo localDoArquivo = new System.IO.FileInfo(fileTedName.FileName);
+                FileInfo localDoArquivo = new FileInfo(fileTedName.FileName);
 
                 /*Gravar o diretório onde o arquivo foi salvo para a próxima vez que abrir o programa*/
                 if (pContribuinte.DSC_DESTINO == null || 

@@ -15,9 +15,9 @@ namespace TED_PAF_ECF.Dominio.Dados.Repositorios
         {
             // All taxpayers are loaded first and then sorted in memory by state registration
             // number.
-            List<CONTRIBUINTES> retorno = base.Obter(x => true).ToList<CONTRIBUINTES>();
+            List<CONTRIBUINTES> retorno = base.Obter(x => true).ToList();
 
-            return retorno.OrderBy(x => x.COD_INSCRICAO_ESTADUAL).ToList<CONTRIBUINTES>();
+            return retorno.OrderBy(x => x.COD_INSCRICAO_ESTADUAL).ToList();
         }
 
         public CONTRIBUINTES ObterContribuintesCadastradoPorId(int pId)
