@@ -159,11 +159,11 @@ namespace TED_PAF_ECF.Dominio.Negocio
             foreach (ArquivosPaf paf in pListaArqsPaf)
             {
                 // Throws if Arquivos is null, i.e. any device in the list that is not validated.
-                CompressFolder(paf.Arquivos, zipStream, pBarraProgresso);
+                CompactarArquivos(paf.Arquivos, zipStream, pBarraProgresso);
             }
 
             // The receipt is packed after all device files and does not move the progress bar.
-            CompressFolder(new FileInfo(pArqRecibo), zipStream);
+            CompactarArquivos(new FileInfo(pArqRecibo), zipStream);
 
             // FINALIZADOR
             zipStream.IsStreamOwner = true;
@@ -172,7 +172,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
             return arquivo;
         }
 
-        private static void CompressFolder(FileInfo[] pArqsOri, ZipOutputStream zipStream, ProgressBar pBarraProgresso)
+        private static void CompactarArquivos(FileInfo[] pArqsOri, ZipOutputStream zipStream, ProgressBar pBarraProgresso)
         {
             foreach (FileInfo arq in pArqsOri)
             {
@@ -205,20 +205,20 @@ namespace TED_PAF_ECF.Dominio.Negocio
         /// Single-file overload used for the receipt; unlike the array version it leaves the
         /// progress bar unchanged.
         /// </summary>
-        private static void CompressFolder(FileInfo pArqsOri, ZipOutputStream zipStream)
+        private static void CompactarArquivos(FileInfo pArqOri, ZipOutputStream zipStream)
         {
-                var arquivo = pArqsOri.Name;
+                var arquivo = pArqOri.Name;
 
                 arquivo = ZipEntry.CleanName(arquivo);
                 ZipEntry theEntry = new ZipEntry(arquivo);
-                theEntry.DateTime = pArqsOri.LastWriteTime;
-                theEntry.Size = pArqsOri.Length;
+                theEntry.DateTime = pArqOri.LastWriteTime;
+                theEntry.Size = pArqOri.Length;
 
                 zipStream.PutNextEntry(theEntry);
 
                 byte[] buffer = new byte[4096];
 
-                using (FileStream streamReader = File.OpenRead(pArqsOri.FullName))
+                using (FileStream streamReader = File.OpenRead(pArqOri.FullName))
                 {
                     StreamUtils.Copy(streamReader, zipStream, buffer);
                 }
