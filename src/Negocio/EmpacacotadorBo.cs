@@ -283,7 +283,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
         /// </summary>
         private static void AbrirProgramaTED(string pFileDestino)
         {
-            OpenFileDialog pSefanet = new OpenFileDialog();
+            OpenFileDialog lSefanet = new OpenFileDialog();
             // Fixed install path is tried first; otherwise the user may browse for the program.
             string caminhoTed = "C:\\SefaNet\\Ted.exe";
 
@@ -295,9 +295,9 @@ namespace TED_PAF_ECF.Dominio.Negocio
             {
                 if (MessageBox.Show("Programa TED não encontrado! Deseja localizar o programa TED manualmente?", "Mensagens", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
-                    if (pSefanet.ShowDialog() == DialogResult.OK)
+                    if (lSefanet.ShowDialog() == DialogResult.OK)
                     {
-                        caminhoTed = pSefanet.FileName;
+                        caminhoTed = lSefanet.FileName;
 
                         System.Diagnostics.Process.Start(caminhoTed, pFileDestino);
                     }
