@@ -30,7 +30,7 @@ namespace TED_PAF_ECF.Dominio.Negocio
         }
 
         /// <summary>
-        /// /// Método para excluir um contribuinte na base de dados
+        /// Método para excluir um contribuinte na base de dados
         /// </summary>
         /// <param name="pId">Id do contribuinte</param>
         public static void ExcluirContribuinte(int pId)
